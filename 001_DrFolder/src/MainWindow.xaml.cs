@@ -12,7 +12,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using DrFolder.DataModel;
-using TorvaTor;
+using YLLibs;
 
 namespace DrFolder
 {
