@@ -50,7 +50,7 @@ namespace DrFolderExtension {
 
                 // The icon file must sit beside this assembly; if it is missing, no menu item is
                 // added.
-                Image iconImg = Image.FromFile(drFolderRoot + "\\DrFolderExtension.ico");
+                Image iconImg = Image.FromFile(Path.Combine(drFolderRoot, "DrFolderExtension.ico"));
 
                 // Create a menu item.
                 var menuItem = new ToolStripMenuItem {
