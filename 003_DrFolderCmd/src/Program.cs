@@ -95,13 +95,14 @@ namespace DrFolderCmd
         {
             DirectoryInfo dir = new DirectoryInfo(folder);
             string ini = Path.Combine(folder, "desktop.ini");
+            bool exists = File.Exists(ini);
             if (icoFile == null)
             {
                 dir.Attributes &= ~FileAttributes.ReadOnly;
-                if (!File.Exists(ini)) return;
+                if (!exists) return;
             }
 
-            List<string> lines = File.Exists(ini) ? File.ReadAllLines(ini).ToList() : new List<string>();
+            List<string> lines = exists ? File.ReadAllLines(ini).ToList() : new List<string>();
             int section = lines.FindIndex(line => line.Trim().Equals(ShellClassInfo, StringComparison.OrdinalIgnoreCase));
             if (section < 0)
             {
@@ -109,17 +110,17 @@ namespace DrFolderCmd
                 section = lines.Count;
                 lines.Add(ShellClassInfo);
             }
-            for (int i = section + 1; i < lines.Count && !lines[i].TrimStart().StartsWith("["); )
+            for (int i = section + 1; i < lines.Count && !IsSection(lines[i]); )
             {
                 if (lines[i].Split('=')[0].Trim().Equals(IconResource, StringComparison.OrdinalIgnoreCase)) lines.RemoveAt(i);
                 else i++;
             }
             if (icoFile != null) lines.Insert(section + 1, IconResource + "=" + icoFile + ",0");
-            else if (section + 1 == lines.Count || lines[section + 1].TrimStart().StartsWith("[")) lines.RemoveAt(section);
+            else if (section + 1 == lines.Count || IsSection(lines[section + 1])) lines.RemoveAt(section);
 
             // Windows refuses to overwrite a hidden system file.
-            if (File.Exists(ini)) File.SetAttributes(ini, FileAttributes.Normal);
-            if (lines.All(line => line.Trim().Length == 0 || line.TrimStart().StartsWith("[")))
+            if (exists) File.SetAttributes(ini, FileAttributes.Normal);
+            if (lines.All(line => line.Trim().Length == 0 || IsSection(line)))
             {
                 File.Delete(ini);
                 return;
@@ -128,6 +129,11 @@ namespace DrFolderCmd
             File.SetAttributes(ini, FileAttributes.Hidden | FileAttributes.System);
             // Explorer reads desktop.ini only in a read-only or system folder.
             if (icoFile != null) dir.Attributes |= FileAttributes.ReadOnly;
+        }
+
+        private static bool IsSection(string line)
+        {
+            return line.TrimStart().StartsWith("[");
         }
     }
 }
