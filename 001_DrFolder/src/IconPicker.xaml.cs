@@ -47,6 +47,8 @@ namespace DrFolder
             // Emptying the bound collection first means the list shows only the newly selected
             // category.
             listFiles.Clear();
+            // A deselected category (Ctrl-click) leaves the file list empty.
+            if( selectedFolder == null ) return;
             FileInfo fi;
             // Only .ico files directly inside the category folder are listed.
             string[] files = Directory.GetFiles( selectedFolder.Path, "*.ico", SearchOption.TopDirectoryOnly );
