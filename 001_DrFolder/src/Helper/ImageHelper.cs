@@ -24,8 +24,7 @@ namespace DrFolder.Helper
 			/// <returns>Whether generation succeed.</returns>
 			public static bool ConvertToIcon(Stream input, Stream output, int size = 16, bool preserveAspectRatio = false)
 			{
-				Bitmap inputBitmap = (Bitmap)Image.FromStream(input);
-
+				using (Bitmap inputBitmap = (Bitmap)Image.FromStream(input))
 				// if input image is found.
 				if (inputBitmap != null)
 				{
@@ -39,8 +38,7 @@ namespace DrFolder.Helper
 					{
 						width = height = size;
 					}
-					Bitmap newBitmap = new Bitmap(inputBitmap, new System.Drawing.Size(width, height));
-
+					using (Bitmap newBitmap = new Bitmap(inputBitmap, new System.Drawing.Size(width, height)))
 					// if resize succeed.
 					if (newBitmap != null)
 					{
