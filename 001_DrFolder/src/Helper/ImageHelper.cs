@@ -92,7 +92,7 @@ namespace DrFolder.Helper
 			/// <returns>Whether generation succeed.</returns>
 			public static bool ConvertToIcon(string inputPath, string outputPath, int size = 16, bool preserveAspectRatio = false)
 			{
-				using (FileStream inputStream = new FileStream(inputPath, FileMode.Open))
+				using (FileStream inputStream = new FileStream(inputPath, FileMode.Open, FileAccess.Read))
 				{
 					using (FileStream outputStream = new FileStream(outputPath, FileMode.Create))
 					{
