@@ -205,7 +205,7 @@ namespace DrFolder
                 catch
                 {
                 }
-            }).Start();
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
