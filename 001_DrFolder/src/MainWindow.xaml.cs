@@ -354,8 +354,9 @@ namespace DrFolder
                 RunCommand(arguments.ToString());
                 return true;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;
             }
         }
@@ -396,8 +397,9 @@ namespace DrFolder
             {
                 RunCommand(arguments.ToString());
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, App.Lang["AppName"], MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
