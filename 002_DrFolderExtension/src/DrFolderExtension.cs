@@ -94,9 +94,10 @@ namespace DrFolderExtension {
             try {
                 var drFolderExecutable = drFolderRoot + "\\DrFolder.exe";
                 var startInfo = new ProcessStartInfo() { UseShellExecute = true, FileName = drFolderExecutable, WorkingDirectory = drFolderRoot, Arguments = foldersArguments.ToString() };
-                // Any failure to start the application is ignored silently.
+                // Any failure to start the application is reported, as in CreateMenu.
                 Process.Start(startInfo);
-            } catch {
+            } catch(Exception e) {
+                MessageBox.Show(e.Message);
             }
         }
     }
