@@ -49,8 +49,8 @@ namespace DrFolderExtension {
                 Language lang = new Language(drFolderRoot + "\\lang\\" + rkv["langFile", "English.xml"], drFolderRoot + "\\lang\\English.xml");
 
                 // The icon file must sit beside this assembly; if it is missing, no menu item is
-                // added.
-                Image iconImg = Image.FromFile(Path.Combine(drFolderRoot, "DrFolderExtension.ico"));
+                // added. It is read into memory, so the file is not held open while the menu lives.
+                Image iconImg = Image.FromStream(new MemoryStream(File.ReadAllBytes(Path.Combine(drFolderRoot, "DrFolderExtension.ico"))));
 
                 // Create a menu item.
                 var menuItem = new ToolStripMenuItem {
