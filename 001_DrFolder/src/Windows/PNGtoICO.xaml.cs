@@ -168,12 +168,14 @@ namespace DrFolder.Windows
 			int total = 0;
 			int success = 0;
 			int failed = 0;
+			HashSet<string> written = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
 			foreach (string inputpath in listInput)
 			{
 				string outputpath = OutputDir.TrimEnd(new char[] {'\\'}) + "\\" + System.IO.Path.GetFileNameWithoutExtension(inputpath) + ".ico";
 
-				bool retval = Helper.ImageHelper.ImagingHelper.ConvertToIcon(inputpath, outputpath, nSize, bPreserveAspectRatio);
+				// An icon this batch already wrote under the same name is not overwritten; that input counts as failed.
+				bool retval = written.Add(outputpath) && Helper.ImageHelper.ImagingHelper.ConvertToIcon(inputpath, outputpath, nSize, bPreserveAspectRatio);
 
 				total++;
 				if (retval == true)
