@@ -174,8 +174,17 @@ namespace DrFolder.Windows
 			{
 				string outputpath = OutputDir.TrimEnd(new char[] {'\\'}) + "\\" + System.IO.Path.GetFileNameWithoutExtension(inputpath) + ".ico";
 
-				// An icon this batch already wrote under the same name is not overwritten; that input counts as failed.
-				bool retval = written.Add(outputpath) && Helper.ImageHelper.ImagingHelper.ConvertToIcon(inputpath, outputpath, nSize, bPreserveAspectRatio);
+				// An icon this batch already wrote under the same name is not overwritten; that input
+				// counts as failed, as does a picture that can't be read or an icon that can't be written.
+				bool retval;
+				try
+				{
+					retval = written.Add(outputpath) && Helper.ImageHelper.ImagingHelper.ConvertToIcon(inputpath, outputpath, nSize, bPreserveAspectRatio);
+				}
+				catch
+				{
+					retval = false;
+				}
 
 				total++;
 				if (retval == true)
