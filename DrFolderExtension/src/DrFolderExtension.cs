@@ -59,7 +59,7 @@ namespace DrFolderExtension {
                 };
 
                 // Hook the click event.
-                menuItem.Click += (sender, args) => DoSomethingWithSelectedItems();
+                menuItem.Click += (sender, args) => StartDrFolderWithSelectedItems();
 
                 // Add the item to the context menu.
                 menu.Items.Add(menuItem);
@@ -76,7 +76,7 @@ namespace DrFolderExtension {
         /// Starts the application with the selected paths as arguments.
         /// 
         /// </summary>
-        private void DoSomethingWithSelectedItems() {
+        private void StartDrFolderWithSelectedItems() {
             // get the absolute path to the application
             string drFolderRoot = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
